@@ -1,0 +1,11 @@
+using Vo;
+
+namespace BeastBreaker.Animation
+{
+    /// <summary>
+    /// Marker component with no members.
+    /// </summary>
+    public class AnimationSetup : VoBehaviour
+    {
+    }
+}
