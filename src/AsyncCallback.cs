@@ -346,6 +346,21 @@ namespace BeastBreaker
         }
 
         /// <summary>
+        /// Removes only the most recently added matching awaitable handler; false if none.
+        /// </summary>
+        public bool Remove(Func<T1, T2, Task> callback)
+        {
+            for (int a = callbacks.Count - 1; a >= 0; a--)
+            {
+                if (callbacks[a].asyncCallback == callback)
+                {
+                    callbacks.RemoveAt(a);
+                    return true;
+                }
+            }
+            return false;
+        }
+        /// <summary>
         /// Only plain-action handlers can be removed by this method.
         /// </summary>
         public bool Remove(Action<T1, T2> callback)
@@ -468,6 +483,34 @@ namespace BeastBreaker
         public void Add(Action<T1, T2, T3> callback)
         {
             callbacks.Add(new Callback<T1, T2, T3>(callback));
+        }
+
+        /// <summary>
+        /// Removes only the most recently added matching entry; false if none.
+        /// </summary>
+        public bool Remove(Func<T1, T2, T3, Task> callback)
+        {
+            for (int a = callbacks.Count - 1; a >= 0; a--)
+            {
+                if (callbacks[a].asyncCallback == callback)
+                {
+                    callbacks.RemoveAt(a);
+                    return true;
+                }
+            }
+            return false;
+        }
+        public bool Remove(Action<T1, T2, T3> callback)
+        {
+            for (int a = callbacks.Count - 1; a >= 0; a--)
+            {
+                if (callbacks[a].syncCallback == callback)
+                {
+                    callbacks.RemoveAt(a);
+                    return true;
+                }
+            }
+            return false;
         }
 
         // Operator overloads

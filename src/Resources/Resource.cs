@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Assertions;
-using VoCallbacks;
 
 namespace BeastBreaker.Resources
 {
