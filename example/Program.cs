@@ -12,7 +12,7 @@ namespace Example
     {
         public static void Main()
         {
-            SynchronizationContext.SetSynchronizationContext(null);
+            SynchronizationContext.SetSynchronizationContext(Engine.synchronizationContext);
             Application.logMessageReceived += (condition, stackTrace, type) => Console.WriteLine($"[{type}] {condition}");
 
             var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));

@@ -183,8 +183,6 @@ namespace BeastBreaker
                     // Children queued inside this call land on currentReaction, so the inner loop
                     // descends into them next.
                     await currentReaction.Resolve();
-                    if (currentReaction.waitSeconds > 0)
-                        await Await.Seconds(currentReaction.waitSeconds);
                 }
 
                 // Climb out of resolved parents

@@ -16,11 +16,11 @@ namespace BeastBreaker.Tests
     public static class Host
     {
         /// <summary>
-        /// Starts async work with no SynchronizationContext, so its continuations run in Engine.Step.
+        /// Starts async work on the engine's context, so its continuations run in Engine.Step.
         /// </summary>
         public static Task Start(Func<Task> start)
         {
-            SynchronizationContext.SetSynchronizationContext(null);
+            SynchronizationContext.SetSynchronizationContext(Engine.synchronizationContext);
             return start();
         }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -19,7 +20,14 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>
-        /// Runs one frame: time, Update, coroutines, tweens, awaits, scene loads, destruction, input.
+        /// As the engine's own: what async code posts back to it runs on the thread that steps the
+        /// frames, within Step. The host sets it as the current context of that thread.
+        /// </summary>
+        public static readonly SynchronizationContext synchronizationContext = new FrameSynchronizationContext();
+
+        /// <summary>
+        /// Runs one frame: time, Update, coroutines, tweens, awaits and posted continuations, scene
+        /// loads, destruction, input.
         /// </summary>
         public static void Step(float deltaTime)
         {
@@ -35,6 +43,7 @@ namespace UnityEngine
                     mono.StepCoroutines();
             DG.Tweening.DOTween.Step(deltaTime);
             UnityAsync.Await.Step();
+            ((FrameSynchronizationContext)synchronizationContext).RunPosted();
             SceneManager.FinishLoads();
 
             while (destroyQueue.Count > 0)
@@ -79,6 +88,35 @@ namespace UnityEngine
             catch (TargetInvocationException exception)
             {
                 Debug.LogException(exception.InnerException, target);
+            }
+        }
+    }
+
+    sealed class FrameSynchronizationContext : SynchronizationContext
+    {
+        readonly Queue<(SendOrPostCallback callback, object state)> posted = new Queue<(SendOrPostCallback, object)>();
+
+        public override void Post(SendOrPostCallback callback, object state)
+        {
+            lock (posted)
+                posted.Enqueue((callback, state));
+        }
+
+        /// <summary>
+        /// What runs meanwhile may post more; that runs too.
+        /// </summary>
+        internal void RunPosted()
+        {
+            while (true)
+            {
+                (SendOrPostCallback callback, object state) next;
+                lock (posted)
+                {
+                    if (posted.Count == 0)
+                        return;
+                    next = posted.Dequeue();
+                }
+                next.callback(next.state);
             }
         }
     }
