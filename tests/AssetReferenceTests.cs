@@ -28,8 +28,8 @@ public class AssetReferenceTests
         Assert.Equal(AsyncOperationStatus.Succeeded, placed.Status);
         Assert.NotSame(marker, instance);
         Assert.Same(parent, instance.transform.parent);
-        Assert.Equal(new Vector3(1, 2, 3).ToString(), instance.transform.position.ToString());
-        Assert.Equal(90f, instance.transform.eulerAngles.z, 3);
+        var position = instance.transform.position;
+        Assert.Equal((1f, 2f, 3f, 90f), (position.x, position.y, position.z, instance.transform.eulerAngles.z));
         Assert.Equal(10f, underParent.transform.position.x);
         reference.ReleaseInstance(placed);
         Engine.Step(0.25f);

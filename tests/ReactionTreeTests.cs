@@ -107,13 +107,12 @@ public class ReactionTreeTests
         var tree = new ReactionTree();
         bool ran = false, resolved = false;
         tree.Add(() => ran = true, 0.5f, "a");
-        Host.Start(() => Task.CompletedTask);
-        tree.ResolveAsPromise().Then(() => resolved = ran);
+        Host.Start(async () => tree.ResolveAsPromise().Then(() => resolved = ran));
         Host.StepUntil(() => resolved);
 
         Exception handled = null;
         tree.Add(() => PromiseHelpers.Invoke(() => throw new InvalidOperationException("boom")), "fails");
-        var afterFailure = tree.ResolveAsPromise(async exception => handled = exception);
+        tree.ResolveAsPromise(async exception => handled = exception);
         Host.StepUntil(() => handled != null);
         Assert.Equal("boom", handled.Message);
     }

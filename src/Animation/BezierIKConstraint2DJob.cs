@@ -40,8 +40,6 @@ namespace BeastBreaker.Animation
 
         public FloatProperty jobWeight { get; set; }
 
-        public void ProcessRootMotion(AnimationStream stream) { }
-
         public void ProcessAnimation(AnimationStream stream)
         {
             float weight = jobWeight.Get(stream);

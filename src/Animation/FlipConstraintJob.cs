@@ -30,8 +30,6 @@ namespace BeastBreaker.Animation
 
         public FloatProperty jobWeight { get; set; }
 
-        public void ProcessRootMotion(AnimationStream stream) { }
-
         public void ProcessAnimation(AnimationStream stream)
         {
             if (jobWeight.Get(stream) < 0.5f)

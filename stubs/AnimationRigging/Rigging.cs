@@ -10,7 +10,6 @@ namespace UnityEngine.Animations
     public interface IAnimationJob
     {
         void ProcessAnimation(AnimationStream stream);
-        void ProcessRootMotion(AnimationStream stream);
     }
 }
 

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UI package (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events):
 // the UI components keep their values; nothing is drawn.
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -423,9 +423,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -435,7 +433,7 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
     }
@@ -443,7 +441,7 @@ namespace UnityEngine
     /// <summary>
     /// A stack of enumerators: a yielded IEnumerator runs nested and the outer one resumes once it ends.
     /// </summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         readonly Stack<System.Collections.IEnumerator> stack = new Stack<System.Collections.IEnumerator>();
         readonly MonoBehaviour owner;

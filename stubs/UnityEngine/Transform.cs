@@ -14,11 +14,7 @@ namespace UnityEngine
         Transform parentValue;
         readonly List<Transform> children = new List<Transform>();
 
-        public Transform parent
-        {
-            get => parentValue;
-            set => SetParent(value);
-        }
+        public Transform parent => parentValue;
 
         internal Transform root => parentValue == null ? this : parentValue.root;
 
@@ -67,11 +63,7 @@ namespace UnityEngine
             set => localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
 
