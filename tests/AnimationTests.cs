@@ -97,25 +97,25 @@ public class AnimationTests
     }
 
     [Fact]
-    public void FlipConstraintFollowsTheSourcesWorldXScale()
+    public void FlipConstraintFollowsTheSourcesLocalXScale()
     {
         var constraint = Rig<FlipConstraint>(out var animator);
         ref var data = ref constraint.data;
-        data.source = Bone("Source", Bone("Body", null, 0, 0), 0, 0);
+        data.source = Bone("Source", null, 0, 0);
         data.constrainedObject = Bone("Arm", null, 0, 0);
-        data.constrainedObject.localScale = new Vector3(2, 1, 1);
+        data.constrainedObject.localScale = new Vector3(2, 3, 1);
         var job = constraint.CreateJob(animator);
 
-        data.source.parent.localScale = new Vector3(-1, 1, 1);
+        data.source.localScale = new Vector3(-1.5f, 1, 1);
         constraint.weight = 0.4f;
         job.ProcessAnimation(new AnimationStream());
-        Assert.Equal(2, data.constrainedObject.localScale.x);
+        Assert.Equal(new Vector3(2, 3, 1), data.constrainedObject.localScale);
         constraint.weight = 0.5f;
         job.ProcessAnimation(new AnimationStream());
-        Assert.Equal(-2, data.constrainedObject.localScale.x);
+        Assert.Equal(new Vector3(-2, 3, 1), data.constrainedObject.localScale);
 
-        data.source.parent.localScale = new Vector3(1, 1, 1);
+        data.source.localScale = new Vector3(1, 1, 1);
         job.ProcessAnimation(new AnimationStream());
-        Assert.Equal(2, data.constrainedObject.localScale.x);
+        Assert.Equal(new Vector3(2, 3, 1), data.constrainedObject.localScale);
     }
 }

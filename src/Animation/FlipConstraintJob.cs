@@ -20,7 +20,7 @@ namespace BeastBreaker.Animation
     }
 
     /// <summary>
-    /// While the source's world x scale is negative the constrained object's local x scale is
+    /// While the source's local x scale is negative the constrained object's local x scale is
     /// negative, else positive, its size kept; it applies at a weight of one half or more.
     /// </summary>
     public struct FlipConstraintJob : IWeightedAnimationJob
@@ -35,7 +35,7 @@ namespace BeastBreaker.Animation
             if (jobWeight.Get(stream) < 0.5f)
                 return;
             Vector3 scale = constrainedObject.GetLocalScale(stream);
-            scale.x = Mathf.Abs(scale.x) * (source.GetLossyScale(stream).x < 0 ? -1 : 1);
+            scale.x = Mathf.Abs(scale.x) * (source.GetLocalScale(stream).x < 0 ? -1 : 1);
             constrainedObject.SetLocalScale(stream, scale);
         }
     }

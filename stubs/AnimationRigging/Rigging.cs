@@ -61,11 +61,7 @@ namespace UnityEngine.Animations.Rigging
         public static ReadOnlyTransformHandle Bind(Animator animator, Transform transform) => new ReadOnlyTransformHandle { transform = transform };
 
         public Vector3 GetPosition(AnimationStream stream) => transform.position;
-
-        /// <summary>
-        /// The stand-in's own: the bound Transform's world scale.
-        /// </summary>
-        public Vector3 GetLossyScale(AnimationStream stream) => transform.lossyScale;
+        public Vector3 GetLocalScale(AnimationStream stream) => transform.localScale;
     }
 
     /// <summary>
