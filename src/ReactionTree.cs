@@ -53,6 +53,9 @@ namespace BeastBreaker
                 }
                 catch (Exception exception)
                 {
+                    // A failed run stops on the reaction that threw; unless a new run has started,
+                    // later reactions queue on the root again.
+                    if (!isResolving) currentReaction = null;
                     if (handleExceptions)
                         await HandleException(exception);
                     else

@@ -74,6 +74,10 @@ public class ReactionTreeTests
         var failed = Host.Start(() => tree.Resolve(false, promise));
         Assert.Throws<InvalidOperationException>(() => Host.Complete(failed));
         Assert.Equal("boom", rejection.Message);
+        bool after = false;
+        tree.Add(() => after = true, "after");
+        Host.Complete(tree.Resolve());
+        Assert.True(after);
 
         tree = new ReactionTree();
         Exception seen = null;

@@ -138,6 +138,30 @@ public class ResourceViewTests
 
         Assert.True(label.gameObject.activeSelf);
         Assert.Equal("2/5", Text(label));
+        var text = label.label;
+        Object.Destroy(label.gameObject);
+        Engine.Step(0.25f);
+        resource.Gain().Wait();
+        Assert.Equal("2/5", text.text);
+    }
+
+    [Fact]
+    public void ViewsSetWhileDisabledLetGoWhenDisabledAgain()
+    {
+        var resource = new Resource(1, 4);
+        ResourceView[] views = { Bar(out _), View<ResourceLabelView>(), View<ResourceTextView>() };
+        foreach (var view in views)
+        {
+            view.enabled = false;
+            view.SetResource(resource);
+            view.enabled = true;
+            view.enabled = false;
+        }
+        resource.Gain().Wait();
+        Host.Steps(4);
+        Assert.Equal(0.25f, ((ResourceBarView)views[0]).percent);
+        Assert.Equal("1/4", Text(views[1]));
+        Assert.Equal("<b>1</b> object", Text(views[2]));
     }
 
     [Fact]

@@ -45,7 +45,10 @@ namespace BeastBreaker.DebugTools
                 if (child.gameObject != buttonPrefab.gameObject)
                     Destroy(child.gameObject);
 
-            promise?.Reject(new System.Exception());
+            // Cleared before rejecting, so a second Hide does not reject it again.
+            var temp = promise;
+            promise = null;
+            temp?.Reject(new System.Exception());
         }
 
         private void ResolvePromise(int choice)

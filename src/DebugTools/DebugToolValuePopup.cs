@@ -29,7 +29,10 @@ namespace BeastBreaker.DebugTools
         public void Hide()
         {
             gameObject.SetActive(false);
-            promise?.Reject(new System.Exception());
+            // Cleared before rejecting, so a second Hide does not reject it again.
+            var temp = promise;
+            promise = null;
+            temp?.Reject(new System.Exception());
         }
 
         public void OnInputEndEdit(string inputString)
@@ -50,11 +53,13 @@ namespace BeastBreaker.DebugTools
 
             if (int.TryParse(valueString, out int number))
             {
-                // Cleared after resolving so Hide below does not also reject it.
-                promise.Resolve(number);
+                // Cleared before Hide so Hide does not also reject it, and resolved last so a handler
+                // may show the popup again.
+                var temp = promise;
                 promise = null;
 
                 Hide();
+                temp?.Resolve(number);
             }
             else
             {

@@ -53,6 +53,8 @@ namespace BeastBreaker.Resources
         void StartListening()
         {
             if (resource == null) return;
+            // SetResource may already have subscribed while disabled, so OnEnable must not add twice.
+            StopListening();
             resource.onGain += OnGainResource;
             resource.onLose += OnLoseResource;
         }

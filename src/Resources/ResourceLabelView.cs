@@ -55,10 +55,18 @@ namespace BeastBreaker.Resources
                 StopListening();
         }
 
+        private void OnDestroy()
+        {
+            // With autoActivate the listeners outlive OnDisable, so they go here.
+            StopListening();
+        }
+
         private void StartListening()
         {
             if (resource == null)
                 return;
+            // SetResource may already have subscribed while disabled, so OnEnable must not add twice.
+            StopListening();
             resource.onChangeAmount += OnChangeAmount;
             resource.onChangeMax += OnChangeMax;
         }

@@ -39,6 +39,8 @@ namespace BeastBreaker.Resources
         {
             if (resource == null)
                 return;
+            // SetResource may already have subscribed while disabled, so OnEnable must not add twice.
+            StopListening();
             resource.onChangeAmount += OnChangeAmount;
             resource.onChangeMax += OnChangeMax;
         }
