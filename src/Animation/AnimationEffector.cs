@@ -38,13 +38,13 @@ namespace BeastBreaker.Animation
             // Uses the smaller of the x and y world scales so handles stay inside a non-uniformly
             // scaled object.
             float scale = Mathf.Min(transform.lossyScale.x, transform.lossyScale.y);
-            Vector3 translationPosition = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+            Vector3 translationPosition = transform.position;
             // Arm along local x. Example: length 600 at scale 0.5 places the rotation handle 300
             // units out, turned by the z rotation plus initialRotation.
             Vector3 rotationPosition = new Vector3(rotationHandleLength * scale, 0);
             rotationPosition = Quaternion.AngleAxis(transform.eulerAngles.z + initialRotation, Vector3.forward) * rotationPosition;
             rotationPosition += translationPosition;
-            var data = new AnimationEffectorHandleData()
+            return new AnimationEffectorHandleData()
             {
                 translationHandlePosition = translationPosition,
                 translationHandleRadius = translationHandleRadius * scale,
@@ -52,7 +52,6 @@ namespace BeastBreaker.Animation
                 rotationHandleRadius = rotationHandleRadius * scale,
                 scale = scale,
             };
-            return data;
         }
     }
 }
