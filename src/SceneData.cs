@@ -27,16 +27,12 @@ namespace BeastBreaker
         /// </summary>
         public T GetData<T>()
         {
-            T result = default;
             foreach (var d in data)
             {
                 if (d is T t)
-                {
-                    result = t;
-                    return result;
-                }
+                    return t;
             }
-            return result;
+            return default;
         }
     }
 }
